@@ -1,0 +1,11 @@
+namespace App.Symbols.Model
+{
+    internal enum ShapeType
+    {
+        Line,
+        Clip,
+        Polygon,
+        Polyline,
+        Box
+    }
+}

@@ -1,0 +1,7 @@
+namespace NorvoZo.SVGGenerator
+{
+    internal enum PredefinedSymbols
+    {
+        Anchor
+    }
+}
