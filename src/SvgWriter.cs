@@ -439,10 +439,7 @@ namespace App.Symbols
         {
             int hashCode = firstLine.GetHashCode();
 
-            // HashCodes.Add is called before the cache check, so a line hash that is already
-            // present makes the dictionary or list throw, or collect duplicates, depending on its
-            // type.
-            baseFragment.HashCodes.Add(paragraphInfo.Hash, hashCode);
+            baseFragment.HashCodes[paragraphInfo.Hash] = hashCode;
 
             string clipPathString = BuildLineAttributes(paragraphInfo);
 
@@ -875,15 +872,13 @@ namespace App.Symbols
                         case "mm":
                             return ((k * 96) / 25.4f);
                         case "pt":
-                            // This is k*72/96, the reverse of the usual point conversion. For
-                            // example, 96pt gives 72.
-                            return ((k * 72) / 96);
+                            // A point is 1/72 in, so 96pt gives 128.
+                            return ((k * 96) / 72);
                         case "pc":
-                            return ((k * 72 * 12) / 96);
+                            return ((k * 96 * 12) / 72);
                         case "%":
-                            // A percentage is scaled against containerSize divided by 1500. For
-                            // example, 50% of 300 gives 10.
-                            return ((k * containerSize) / 1500f);
+                            // A percentage of containerSize, so 50% of 300 gives 150.
+                            return ((k * containerSize) / 100f);
                     }
                 }
 
@@ -1127,8 +1122,8 @@ namespace App.Symbols
 
         /// <summary>
         /// Writes each point array as a closed subpath. Axis-aligned steps use relative "h" or "v".
-        /// A diagonal step uses "l" with the absolute point, so each array must have at least one
-        /// point. A repeated point becomes "v0".
+        /// A diagonal step uses relative "l". Each array must have at least one point. A repeated
+        /// point becomes "v0".
         /// </summary>
         internal static string BuildPathData(Point[][] paths)
         {
@@ -1146,7 +1141,7 @@ namespace App.Symbols
                     int dy = point.y - lastPoint.y;
 
                     if (dx != 0 && dy != 0)
-                        path.Append(string.Format(SVG_POLYGON_PATH_l, point.ToString()));
+                        path.Append(string.Format(SVG_POLYGON_PATH_l, point.Truncate(lastPoint).ToString()));
                     else if (dx != 0)
                         path.Append(string.Format(SVG_POLYGON_PATH_h, dx));
                     else
