@@ -58,6 +58,7 @@ namespace App.Symbols
         static string SVG_USE_FORMAT_SYMBOL = "<use xlink:href=\"#{0}\"{1}{2}/>";
         static string SVG_USE_FORMAT_GENERIC = "<use xlink:href=\"#{0}\"/>";
         static string SVG_USE_TRANSLATE_FORMAT = " transform=\"translate({0})\"";
+        static string SVG_USE_TRANSLATE_SCALE_FORMAT = " transform=\"translate({0}) scale({1})\"";
         static string SVG_USE_POINT_FORMAT = " transform=\"translate({0})\"";
         static string SVG_LINE_FORMAT2 = "x1=\"{0}\" y1=\"{1}\" x2=\"{2}\" y2=\"{3}\"";
         static string SVG_TEXT_CHAR_FORMAT = " tx:char=\"{0}\"";
@@ -111,8 +112,8 @@ namespace App.Symbols
         static Regex viewboxRegEx = new Regex(@"(^|\s)view[Bb]ox\s*=\s*['""][^'""]+['""]");
         static Regex widthRegEx = new Regex("(^|\\s)width\\s*=\\s*['\"][^'\"]+['\"]");
         static Regex heightRegEx = new Regex("(^|\\s)height\\s*=\\s*['\"][^'\"]+['\"]");
-        static Regex regExWidth = new Regex("(?<=(\\s+width\\s*=\\s*['\"]))[^'\"]+(?=(['\"]))");
-        static Regex regExHeight = new Regex("(?<=(\\s+height\\s*=\\s*['\"]))[^'\"]+(?=(['\"]))");
+        static Regex regExWidth = new Regex("(?<=((^|\\s)width\\s*=\\s*['\"]))[^'\"]+(?=(['\"]))");
+        static Regex regExHeight = new Regex("(?<=((^|\\s)height\\s*=\\s*['\"]))[^'\"]+(?=(['\"]))");
 
         static Regex idRegex = new Regex("(^|\\s)id\\s*\\=['\"][^\"]+['\"]");
 
@@ -848,8 +849,8 @@ namespace App.Symbols
 
         /// <summary>
         /// Converts an SVG length to pixels. It returns null when a unit is present but the number
-        /// does not parse, or the unit is em, ex or one that is not handled. A value with no unit
-        /// is parsed with the invariant culture and throws if it is not a number.
+        /// does not parse, or the unit is em, ex or one that is not handled. The number is parsed
+        /// with the invariant culture; a value with no unit throws if it is not a number.
         /// </summary>
         static float? GetSizeAsPixels(string userInt, float containerSize)
         {
@@ -859,7 +860,8 @@ namespace App.Symbols
             if (m.Success)
             {
                 float k;
-                if (float.TryParse(userInt.Substring(0, m.Index).Trim(), out k))
+                if (float.TryParse(userInt.Substring(0, m.Index).Trim(),
+                    NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out k))
                 {
                     switch (m.Value)
                     {
@@ -912,7 +914,7 @@ namespace App.Symbols
 
         internal static string BuildSymbolWithSize(Symbol symbol)
         {
-            string transform = string.Format(SVG_USE_TRANSLATE_FORMAT, symbol.Location.ToString(),
+            string transform = string.Format(SVG_USE_TRANSLATE_SCALE_FORMAT, symbol.Location.ToString(),
                 symbol.Scale.ToString(culture));
 
             return string.Format(SVG_USE_FORMAT_SYMBOL, symbol.ID, string.Empty, transform);

@@ -219,11 +219,25 @@ namespace App.Symbols.Tests
             Assert.Equal("<symbol id=\"s\"  width=\"300\" height=\"300\" viewBox=\"0 0 128 150\"><use xlink:href=\"#g\"/></symbol>",
                 string.Format(parts[0], " id=\"s\"", SvgWriter.BuildUseReference("g")));
             Assert.Equal("<g id=\"g\" xmlns=\"http://www.w3.org/2000/svg\"><rect/></g>", SvgWriter.WrapGroupWithId(parts[1], "g"));
+
+            // A decimal length reads the same where the culture writes a decimal comma.
+            System.Globalization.CultureInfo current = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.EndsWith(" viewBox=\"0 0 144 48\">{1}</symbol>",
+                    SvgWriter.SplitSvgDocument("<svg xmlns=\"x\" width=\"1.5in\" height=\"0.5in\"><rect/></svg>", 10, 10)[0]);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = current;
+            }
         }
 
         [Theory]
         [InlineData("<svg xmlns=\"x\" width=\"1in\" viewbox=\"0 0 5 5\"><rect/></svg>", " viewBox=\"0 0 5 5\">")]
         [InlineData("<svg xmlns=\"x\" width=\"3pc\" height=\"2em\"><rect/></svg>", " viewBox=\"0 0 48 500\">")]
+        [InlineData("<svg width=\"2in\" height=\"1in\"><rect/></svg>", " viewBox=\"0 0 192 96\">")]
         public void OutsideSvgViewBoxIsKeptOrMade(string svg, string viewBox)
         {
             Assert.EndsWith(viewBox + "{1}</symbol>", SvgWriter.SplitSvgDocument(svg, 10, 10)[0]);
@@ -237,7 +251,7 @@ namespace App.Symbols.Tests
 
             Assert.Equal("<symbol id=\"s\">" + SymbolIcons.GetSymbolSvg(PredefinedSymbols.Anchor) + "</symbol>", SvgWriter.BuildSymbolElement(symbol));
             Assert.StartsWith("<symbol id=\"s\"><path d=\"M8,1.2", SvgWriter.BuildSymbolElement(symbol));
-            Assert.Equal("<use xlink:href=\"#s\" transform=\"translate(5,6)\"/>", SvgWriter.BuildSymbolWithSize(symbol));
+            Assert.Equal("<use xlink:href=\"#s\" transform=\"translate(5,6) scale(2)\"/>", SvgWriter.BuildSymbolWithSize(symbol));
             Assert.Equal("<use xlink:href=\"#m\" clip-path=\"url(#c)\" transform=\"translate(1,2)\"/>", SvgWriter.BuildMaskElement(mask));
         }
 
