@@ -860,8 +860,7 @@ namespace App.Symbols
             if (m.Success)
             {
                 float k;
-                if (float.TryParse(userInt.Substring(0, m.Index).Trim(),
-                    NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out k))
+                if (float.TryParse(userInt.Substring(0, m.Index).Trim(), CultureInfo.InvariantCulture, out k))
                 {
                     switch (m.Value)
                     {

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 using App.Symbols;
 using App.Symbols.Model;
@@ -221,8 +222,8 @@ namespace App.Symbols.Tests
             Assert.Equal("<g id=\"g\" xmlns=\"http://www.w3.org/2000/svg\"><rect/></g>", SvgWriter.WrapGroupWithId(parts[1], "g"));
 
             // A decimal length reads the same where the culture writes a decimal comma.
-            System.Globalization.CultureInfo current = System.Globalization.CultureInfo.CurrentCulture;
-            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            CultureInfo current = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             try
             {
                 Assert.EndsWith(" viewBox=\"0 0 144 48\">{1}</symbol>",
@@ -230,7 +231,7 @@ namespace App.Symbols.Tests
             }
             finally
             {
-                System.Globalization.CultureInfo.CurrentCulture = current;
+                CultureInfo.CurrentCulture = current;
             }
         }
 
