@@ -41,7 +41,7 @@ namespace App.Symbols
         static string SVG_POLYGON_PATH_BEZIER = "c{0}";
         static string SVG_POLYGON_POINT = " {0}";
         static string SVG_POLYGON_POINT_FIRST = "{0}";
-        static string SVG_PATH_FILLRULE_EVEN = "z";
+        static string SVG_PATH_CLOSE = "z";
         static string SVG_GROUP_FORMAT = "<g{0}>{1}</g>";
         static int SVG_POLYGON_BEZIER_COUNT = 3;
 
@@ -240,7 +240,7 @@ namespace App.Symbols
         static bool IntersectRectangle(out Rectangle result, 
             Rectangle p, Rectangle q)
         {
-            if (P_IsEmpty(p) || P_IsEmpty(q) ||
+            if (IsEmpty(p) || IsEmpty(q) ||
                 ((p.x >= q.xmax) || (q.x >= p.xmax)) ||
                 ((p.y >= q.ymax) || (q.y >= p.ymax)))
             {
@@ -260,7 +260,7 @@ namespace App.Symbols
         /// <summary>
         /// Treats zero or negative width or height as empty.
         /// </summary>
-        static bool P_IsEmpty(Rectangle p)
+        static bool IsEmpty(Rectangle p)
         {
             return p.xmax - p.x <= 0 || 
                 p.ymax - p.y <= 0;
@@ -364,24 +364,24 @@ namespace App.Symbols
         /// </summary>
         internal static string BuildGroup(Group document, StringBuilder svg)
         {
-            string svgPath = document.GetSVGString();
+            string defs = document.GetSVGString();
 
             if (document.FirstTile != null)
             {
-                StringBuilder next = new StringBuilder();
+                StringBuilder filterGroups = new StringBuilder();
 
                 for (Tile bg = document.FirstTile; bg != null; bg = bg.Next)
-                    next.Append(bg.ToSVG());
+                    filterGroups.Append(bg.ToSVG());
 
                 string baseFragment =
-                    string.Format(SVG_NEGATIVE_FORMAT, svgPath, svg.ToString(), next.ToString());
+                    string.Format(SVG_NEGATIVE_FORMAT, defs, svg.ToString(), filterGroups.ToString());
 
                 return baseFragment;
             }
 
-            // Without tiles, the group's path goes in front of the content. This changes the
+            // Without tiles, the group's defs go in front of the content. This changes the
             // caller's builder.
-            svg.Insert(0, svgPath);
+            svg.Insert(0, defs);
             return svg.ToString();
         }
 
@@ -390,40 +390,40 @@ namespace App.Symbols
         /// element per shape, and each shape gets a ".n" id suffix only when the line has more than
         /// one. The body is wrapped in a painted group only when the painting string is not empty.
         /// </summary>
-        internal static string BuildDocument(Document baseFragment, TXObteZo.SVGGenerator generator)
+        internal static string BuildDocument(Document document, TXObteZo.SVGGenerator generator)
         {
             StringBuilder baseElement = new StringBuilder();
 
-            TextLine paragraphInfo;
-            for (paragraphInfo = baseFragment.FirstLine; paragraphInfo != null;
-    paragraphInfo = paragraphInfo.Next)
+            TextLine line;
+            for (line = document.FirstLine; line != null;
+                line = line.Next)
             {
-                Shape firstLine = paragraphInfo.FirstShape;
-                if (firstLine != null)
+                Shape shape = line.FirstShape;
+                if (shape != null)
                 {
-                    bool hasNext = firstLine.Next != null;
+                    bool hasNext = shape.Next != null;
 
                     int j = 0;
-                    while (firstLine != null)
+                    while (shape != null)
                     {
                         // line has multiple shapes
                         string suffix = hasNext ? "." + j.ToString() : string.Empty;
                         j++;
 
-                        string paragraph = CreateParagraph(firstLine, baseFragment, paragraphInfo, generator, suffix);
-                        baseElement.Append(paragraph);
+                        string shapeElement = CreateShapeElement(shape, document, line, generator, suffix);
+                        baseElement.Append(shapeElement);
 
-                        firstLine = firstLine.Next as Shape;
+                        shape = shape.Next as Shape;
                     }
                 }
                 else
                 {
-                    string element = baseFragment.ParagraphToString(paragraphInfo, generator);
+                    string element = document.ParagraphToString(line, generator);
                     baseElement.Append(element);
                 }
             }
 
-            string outputString = baseFragment.Painting.GetPaintingString();
+            string outputString = document.Painting.GetPaintingString();
             if (string.IsNullOrEmpty(outputString))
                 return baseElement.ToString();
 
@@ -435,38 +435,38 @@ namespace App.Symbols
         /// cached. Later shapes with the same hash are written as a use that references that id.
         /// This depends on the cache being shared across the whole output.
         /// </summary>
-        static string CreateParagraph(Shape firstLine, Document baseFragment, 
-            TextLine paragraphInfo, TXObteZo.SVGGenerator generator, string suffix)
+        static string CreateShapeElement(Shape shape, Document document, 
+            TextLine line, TXObteZo.SVGGenerator generator, string suffix)
         {
-            int hashCode = firstLine.GetHashCode();
+            int hashCode = shape.GetHashCode();
 
-            baseFragment.HashCodes[paragraphInfo.Hash] = hashCode;
+            document.HashCodes[line.Hash] = hashCode;
 
-            string clipPathString = BuildLineAttributes(paragraphInfo);
+            string lineAttributes = BuildLineAttributes(line);
 
             if (generator.ElementCache.Contains(hashCode))
                 return BuildUseElement(generator.ElementCache[hashCode] as Shape,
-                    paragraphInfo.Location, clipPathString);
+                    line.Location, lineAttributes);
 
-            firstLine.ID = AddIdPrefix(baseFragment.ID?.ToString() + "_" + paragraphInfo.Hash.ToString() + suffix);
-            generator.ElementCache.Add(hashCode, firstLine);
+            shape.ID = AddIdPrefix(document.ID?.ToString() + "_" + line.Hash.ToString() + suffix);
+            generator.ElementCache.Add(hashCode, shape);
 
-            switch (firstLine.Type)
+            switch (shape.Type)
             {
                 case ShapeType.Line:
-                    return BuildLineElement(firstLine.ID.ToString(), null, firstLine as LineShape, clipPathString);
+                    return BuildLineElement(shape.ID.ToString(), null, shape as LineShape, lineAttributes);
 
                 case ShapeType.Clip:
-                    return BuildClipElement(firstLine.ID.ToString(), null, firstLine as ClipShape, clipPathString);
+                    return BuildClipElement(shape.ID.ToString(), null, shape as ClipShape, lineAttributes);
 
                 case ShapeType.Polygon:
-                    return BuildPolygonElement(firstLine.ID.ToString(), null, firstLine as PolygonShape, clipPathString);
+                    return BuildPolygonElement(shape.ID.ToString(), null, shape as PolygonShape, lineAttributes);
 
                 case ShapeType.Polyline:
-                    return BuildPolylineElement(firstLine.ID.ToString(), null, firstLine as PolylineShape, clipPathString);
+                    return BuildPolylineElement(shape.ID.ToString(), null, shape as PolylineShape, lineAttributes);
 
                 case ShapeType.Box:
-                    return BuildBoxElement(firstLine.ID.ToString(), null, firstLine as BoxShape, clipPathString);
+                    return BuildBoxElement(shape.ID.ToString(), null, shape as BoxShape, lineAttributes);
             }
 
             // Shape types without a case produce no output, but they are still cached and given an
@@ -788,14 +788,14 @@ namespace App.Symbols
             // The source id is dropped so that it cannot clash with the id given to the symbol.
             svgTagContentSubstring = idRegex.Replace(svgTagContentSubstring, string.Empty);
 
-            string svgTagContentFooBar;
+            string symbolTagAttributes;
 
             // A lowercase "viewbox" is normalised to "viewBox". This replaces every 'b' in the
             // matched text, including any in the value, and is harmless only because numeric
             // values contain no 'b'.
             if (viewBoxMatch.Success)
             {
-                svgTagContentFooBar = string.Format(" width=\"{0}\" height=\"{1}\" {2}>",
+                symbolTagAttributes = string.Format(" width=\"{0}\" height=\"{1}\" {2}>",
                     width, height, viewBoxMatch.Value.Replace('b', 'B').Trim());
             }
             else
@@ -816,7 +816,7 @@ namespace App.Symbols
                 if (!docHeight.HasValue)
                     docHeight = 500;
 
-                svgTagContentFooBar =
+                symbolTagAttributes =
                     string.Format(" width=\"{0}\" height=\"{1}\" viewBox=\"0 0 {2} {3}\">",
                     width, height,
                     docWidth.Value.ToString(culture),
@@ -826,7 +826,7 @@ namespace App.Symbols
             // "{0}" and "{1}" are inserted as literal text so that callers can fill in the id and
             // content later with another string.Format.
             string newOriginalSVG = string.Format(SVG_SYMBOL_FORMAT,
-                "{0}", svgTagContentFooBar + "{1}");
+                "{0}", symbolTagAttributes + "{1}");
 
             int svgIndex = svgTagStartMatch.Index + svgTagStartMatch.Length;
             // The last closing tag is used so that nested svg elements stay inside the extracted
@@ -852,15 +852,15 @@ namespace App.Symbols
         /// does not parse, or the unit is em, ex or one that is not handled. The number is parsed
         /// with the invariant culture; a value with no unit throws if it is not a number.
         /// </summary>
-        static float? GetSizeAsPixels(string userInt, float containerSize)
+        static float? GetSizeAsPixels(string size, float containerSize)
         {
             // The first alternative that matches wins, and the search is not anchored to the end
             // of the value.
-            Match m = Regex.Match(userInt.ToLower(), SVG_CONVERSION_UNIT);
+            Match m = Regex.Match(size.ToLower(), SVG_CONVERSION_UNIT);
             if (m.Success)
             {
                 float k;
-                if (float.TryParse(userInt.Substring(0, m.Index).Trim(), CultureInfo.InvariantCulture, out k))
+                if (float.TryParse(size.Substring(0, m.Index).Trim(), CultureInfo.InvariantCulture, out k))
                 {
                     switch (m.Value)
                     {
@@ -886,7 +886,7 @@ namespace App.Symbols
                 return null;
             }
 
-            return float.Parse(userInt.Trim(),
+            return float.Parse(size.Trim(),
                     System.Globalization.CultureInfo.InvariantCulture);
         }
 
@@ -1170,8 +1170,8 @@ namespace App.Symbols
             StringBuilder allPoints = new StringBuilder();
             bool start = false;
             bool bezier = false;
-            int poinstBezierPos = 0;
-            Point tempPoint = new Point()
+            int bezierPointCount = 0;
+            Point subpathStart = new Point()
             {
                 x = 0,
                 y = 0
@@ -1194,14 +1194,14 @@ namespace App.Symbols
                 {
                     if (string.IsNullOrEmpty(firstPoint))
                     {
-                        tempPoint = point;
-                        firstPoint = string.Format(SVG_POLYGON_PATH_M, tempPoint.ToString());
+                        subpathStart = point;
+                        firstPoint = string.Format(SVG_POLYGON_PATH_M, subpathStart.ToString());
                     }
                     else
                     {
-                        Point tempPoint2 = point.Truncate(tempPoint);
+                        Point tempPoint2 = point.Truncate(subpathStart);
                         allPoints.Append(string.Format(SVG_POLYGON_PATH_m, tempPoint2.ToString()));
-                        tempPoint = point;
+                        subpathStart = point;
                     }
 
                     // Resetting both run flags makes the next line or curve point after a move
@@ -1233,7 +1233,7 @@ namespace App.Symbols
                                 format = SVG_POLYGON_PATH_LINETO;
 
                             if (b == 3)
-                                format += SVG_PATH_FILLRULE_EVEN;
+                                format += SVG_PATH_CLOSE;
                             
                             bezier = false;
                             break;
@@ -1246,18 +1246,18 @@ namespace App.Symbols
                             bool flag4 = (bezier = true);
                             if (flag3 != flag4)
                             {
-                                poinstBezierPos = 0;
+                                bezierPointCount = 0;
                                 format = SVG_POLYGON_PATH_BEZIER;
                             }
 
                             if (b == 5)
-                                format += SVG_PATH_FILLRULE_EVEN;
+                                format += SVG_PATH_CLOSE;
                             
                             start = false;
                             break;
 
                         case 1:
-                            format = SVG_PATH_FILLRULE_EVEN;
+                            format = SVG_PATH_CLOSE;
                             break;
                     }
 
@@ -1274,8 +1274,8 @@ namespace App.Symbols
                 // Within a curve, the reference moves only after every third point. With four
                 // curve points, the first three are relative to the point before the run, and the
                 // fourth is relative to the third.
-                poinstBezierPos++;
-                if (poinstBezierPos % SVG_POLYGON_BEZIER_COUNT == 0)
+                bezierPointCount++;
+                if (bezierPointCount % SVG_POLYGON_BEZIER_COUNT == 0)
                     bezierPoint = point;
             }
 
