@@ -413,7 +413,7 @@ namespace App.Symbols
                         string shapeElement = CreateShapeElement(shape, document, line, generator, suffix);
                         baseElement.Append(shapeElement);
 
-                        shape = shape.Next as Shape;
+                        shape = shape.Next;
                     }
                 }
                 else
@@ -887,7 +887,7 @@ namespace App.Symbols
             }
 
             return float.Parse(size.Trim(),
-                    System.Globalization.CultureInfo.InvariantCulture);
+                    CultureInfo.InvariantCulture);
         }
 
         internal static string BuildMaskElement(Mask mask)
@@ -996,13 +996,13 @@ namespace App.Symbols
         /// </summary>
         internal static string BuildFillAttributes(Brush brush, uint alpha)
         {
-            string color = brush.GetFillColor((float)alpha);
+            string color = brush.GetFillColor(alpha);
             string fill = string.IsNullOrEmpty(color) ? string.Empty : string.Format(SVG_FILL_COLOR_FORMAT, color);
             string opacity = string.Empty;
 
             if (0u < alpha && alpha < 255u)
             {
-                string value = ((float)alpha / 255f).ToString(culture);
+                string value = (alpha / 255f).ToString(culture);
                 opacity = string.Format(SVG_FILLOPACITY_FORMAT, value);
             }
 
@@ -1021,7 +1021,7 @@ namespace App.Symbols
 
                 if (alpha < 255u)
                 {
-                    string value = ((float)alpha / 255f).ToString(culture);
+                    string value = (alpha / 255f).ToString(culture);
                     opacity = string.Format(SVG_STROKE_OPACITY_FORMAT, value);
                 }
 
@@ -1199,8 +1199,7 @@ namespace App.Symbols
                     }
                     else
                     {
-                        Point tempPoint2 = point.Truncate(subpathStart);
-                        allPoints.Append(string.Format(SVG_POLYGON_PATH_m, tempPoint2.ToString()));
+                        allPoints.Append(string.Format(SVG_POLYGON_PATH_m, point.Truncate(subpathStart).ToString()));
                         subpathStart = point;
                     }
 
@@ -1224,13 +1223,11 @@ namespace App.Symbols
                     {
                         case 2:
                         case 3:
-                            // flag2 is always true, so "l" is emitted only on the first line point
-                            // of a run. Later points rely on SVG's implicit repetition of the
-                            // previous command.
-                            bool flag = start;
-                            bool flag2 = (start = true);
-                            if (flag != flag2)
+                            // "l" is emitted only on the first line point of a run. Later points
+                            // rely on SVG's implicit repetition of the previous command.
+                            if (!start)
                                 format = SVG_POLYGON_PATH_LINETO;
+                            start = true;
 
                             if (b == 3)
                                 format += SVG_PATH_CLOSE;
@@ -1242,13 +1239,12 @@ namespace App.Symbols
                         case 5:
                             // Likewise, "c" is emitted only when a curve run begins, and the point
                             // counter restarts there.
-                            bool flag3 = bezier;
-                            bool flag4 = (bezier = true);
-                            if (flag3 != flag4)
+                            if (!bezier)
                             {
                                 bezierPointCount = 0;
                                 format = SVG_POLYGON_PATH_BEZIER;
                             }
+                            bezier = true;
 
                             if (b == 5)
                                 format += SVG_PATH_CLOSE;
